@@ -6,4 +6,11 @@ namespace Caltatec.SPGenerator
 	/// </summary>
 	public delegate void ShowStepEventHandler(object sender, ShowStepEventArgs e);
 	#endregion delegate
+
+	/// <summary>
+	/// Event data of the ShowStep event, raised when the wizard shows a step.
+	/// </summary>
+	public class ShowStepEventArgs : System.EventArgs
+	{
+	}
 }

@@ -676,7 +676,7 @@ namespace Caltatec.SPGenerator
 						Column FKCol = (Column)foreignKeys[j];
 						string FKName = string.Empty;						
 						StoredProcedure SpRetrieveRecordsByFK =  new StoredProcedure(
-							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),configDatabase.Prefix,configDatabase.Suffix),
+							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),txtPrefix.Text,configDatabase.Suffix),
 							"READALLFK", lvItem.Text.ToString(), createGuid());						
 						SpRetrieveRecordsByFK.AddForeignKey(FKCol);						
 						for(int i = 0; i < dt.Rows.Count; i++)
@@ -961,7 +961,7 @@ namespace Caltatec.SPGenerator
 						Column FKCol = (Column)foreignKeys[k];
 						string FKName = string.Empty;						
 						StoredProcedure SpRetrieveRecordsByFK =  new StoredProcedure(
-							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),configDatabase.Prefix,configDatabase.Suffix),
+							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),txtPrefix.Text,configDatabase.Suffix),
 							"READALLFK", lvItem.Text.ToString(), createGuid());						
 						SpRetrieveRecordsByFK.AddForeignKey(FKCol);						
 						for(int i = 0; i < dt.Rows.Count; i++)
@@ -1035,6 +1035,7 @@ namespace Caltatec.SPGenerator
 			try
 			{
 				this.SQLOutPath = txtSQLOutputPath.Text;
+				saveConfigXML();
 				lblMessage.Text = 	"Extract meta data, wait...";
 				progressBarTable.Visible = true;
 

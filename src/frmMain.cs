@@ -20,6 +20,10 @@ namespace Caltatec.SPGenerator {
         /// its own distinct type.
         /// </summary>
         private Hashtable config = new System.Collections.Hashtable();
+        /// <summary>
+        /// The choice of Step1's "Don't show this welcome screen again", kept in Configuration.xml.
+        /// </summary>
+        private bool noShowWelcome;
 
 		public frmMain() {
 			InitializeComponent();
@@ -126,6 +130,9 @@ namespace Caltatec.SPGenerator {
                             case "SUFFIX":
                                 elemName = "SUFFIX";
                                 break;
+                            case "NOSHOWWELCOME":
+                                elemName = "NOSHOWWELCOME";
+                                break;
                             case "PROCEDURE":
                                 // A PROCEDURE element must carry a type attribute, because ToUpper
                                 // is called on its value. An unknown type leaves elemName as it
@@ -196,6 +203,12 @@ namespace Caltatec.SPGenerator {
                                 db.Suffix = reader.Value;
                                 elemName = string.Empty;
                                 break;
+                            case "NOSHOWWELCOME":
+                                noShowWelcome = bool.Parse(reader.Value);
+                                if (noShowWelcome)
+                                    FirstStepName = "Step2";
+                                elemName = string.Empty;
+                                break;
                             case "INSERT":
                                 db.InsertProc = reader.Value;
                                 elemName = string.Empty;
@@ -239,6 +252,17 @@ namespace Caltatec.SPGenerator {
             reader.Close();
         }
 
+        /// <summary>
+        /// Remembers Step1's "Don't show this welcome screen again" for the next start.
+        /// </summary>
+        protected override void OnClosed(EventArgs e) {
+            XmlDocument doc = new XmlDocument();
+            doc.Load("Configuration.xml");
+            doc.DocumentElement["noshowwelcome"].InnerText = ((Step1)GetStep("Step1")).NoShowWelcomeAgain.ToString().ToLower();
+            doc.Save("Configuration.xml");
+            base.OnClosed(e);
+        }
+
 		#region Event Handlers
 		// -- Invoked when constructor has completed and the wizard is about to display.
 		//	  Use this event to build and add each step to the wizard.
@@ -252,6 +276,7 @@ namespace Caltatec.SPGenerator {
 			this.AddStep("Step5",new Step5());
 			this.AddStep("Step6",new Step6());
 			this.AddStep("Step7",new Step7());
+			((Step1)GetStep("Step1")).NoShowWelcomeAgain = noShowWelcome;
 		}
 		#endregion
     }

@@ -1,0 +1,16 @@
+-- The test database of both stand-ins: two tables joined by a foreign key, a view and a sequence.
+CREATE TABLE customers (
+	id INT AUTO_INCREMENT PRIMARY KEY,
+	name VARCHAR(50) NOT NULL,
+	email VARCHAR(100) UNIQUE,
+	balance DECIMAL(10,2),
+	name_upper VARCHAR(50) AS (UPPER(name)) VIRTUAL
+);
+CREATE TABLE orders (
+	id INT AUTO_INCREMENT PRIMARY KEY,
+	customer_id INT NOT NULL,
+	placed DATETIME,
+	CONSTRAINT fk_orders_customer FOREIGN KEY (customer_id) REFERENCES customers (id)
+);
+CREATE VIEW customer_orders AS SELECT c.name, o.id AS order_id FROM customers c JOIN orders o ON o.customer_id = c.id;
+CREATE SEQUENCE orders_seq;
