@@ -12,6 +12,9 @@ namespace Caltatec.SPGenerator
 		public BaseExteriorStep()
 		{
 			PageLayout = PageLayout.ExteriorPage;
+			// the size the pages' designer code is laid out for: controls anchored to the bottom
+			// keep their distance to it
+			Size = new Size(380, 195);
 		}
 
 		public Image SideBarImage

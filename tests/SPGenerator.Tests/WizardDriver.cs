@@ -123,8 +123,7 @@ namespace Caltatec.SPGenerator.Tests
 				if (form == Wizard)
 					continue;
 				Dialogs.Add(form.Text + ": " + string.Join(" ", Texts(form)));
-				Button button = form.Controls.Find("", true).OfType<Button>().Concat(Buttons(form))
-					.FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+				Button button = Buttons(form).FirstOrDefault(b => b.Text.Replace("&", "") == answer);
 				if (button != null)
 					button.PerformClick();
 				else
@@ -156,9 +155,12 @@ namespace Caltatec.SPGenerator.Tests
 
 		public void Dispose()
 		{
-			Wizard.AllowClose = AllowClose.AlwaysAllow;
-			Wizard.Close();
-			Wizard.Dispose();
+			if (!Wizard.IsDisposed)
+			{
+				Wizard.AllowClose = AllowClose.AlwaysAllow;
+				Wizard.Close();
+				Wizard.Dispose();
+			}
 			Environment.CurrentDirectory = Path.GetTempPath();
 			Directory.Delete(Folder, true);
 		}
