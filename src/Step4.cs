@@ -1012,14 +1012,15 @@ namespace Caltatec.SPGenerator
 				database.AddTable(dbTable);				
 			}
 			// On Oracle, procedures whose names exceed 30 characters are listed in a separate
-			// window. That window is opened from the worker thread.
+			// window. That window is opened on the UI thread,
+			// since the worker thread has no message loop to run it.
 			if(step2.ServerType.Equals("Oracle"))
 			{
 				ArrayList lstCheckOracle = this.checkProcedures(database);
 				if(lstCheckOracle.Count > 0)
 				{
 					frmCheckOracle frmCheckOracle = new frmCheckOracle(lstCheckOracle);
-					frmCheckOracle.Show();
+					this.BeginInvoke(new MethodInvoker(frmCheckOracle.Show));
 				}
 			}
 			
