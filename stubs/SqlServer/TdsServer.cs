@@ -41,8 +41,6 @@ namespace SqlServerStandIn
 	{
 		private const byte SqlBatch = 0x01, Rpc = 0x03, Reply = 0x04, Attention = 0x06, Login7 = 0x10, PreLogin = 0x12;
 		private const int PacketSize = 4096;
-		// Latin1_General_CI_AS, the collation sent with every string
-		private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
 		private readonly TcpClient client;
 		private readonly NetworkStream stream;
@@ -202,10 +200,10 @@ namespace SqlServerStandIn
 			TokenWriter reply = new TokenWriter();
 			reply.EnvChange(1, database, "master");
 			reply.Byte(0xE3);
-			reply.UShort(3 + Collation.Length);
+			reply.UShort(3 + TokenWriter.Collation.Length);
 			reply.Byte(7);
-			reply.Byte((byte)Collation.Length);
-			reply.Bytes(Collation);
+			reply.Byte((byte)TokenWriter.Collation.Length);
+			reply.Bytes(TokenWriter.Collation);
 			reply.Byte(0);
 			reply.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
 			// LOGINACK: interface, TDS 7.4, program name and version
@@ -287,7 +285,7 @@ namespace SqlServerStandIn
 			if (type != 0xE7 && type != 0xEF)
 				throw new NotSupportedException(string.Format("parameter type 0x{0:X2}", type));
 			int maxLength = BitConverter.ToUInt16(message, position + 1);
-			position += 1 + 2 + Collation.Length;
+			position += 1 + 2 + TokenWriter.Collation.Length;
 			if (maxLength != 0xFFFF)
 			{
 				int length = BitConverter.ToUInt16(message, position);
@@ -371,8 +369,9 @@ namespace SqlServerStandIn
 	/// </summary>
 	internal class TokenWriter
 	{
+		// Latin1_General_CI_AS, the collation sent with every string
+		internal static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 		private readonly MemoryStream buffer = new MemoryStream();
-		private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 		private int lastDone = -1;
 
 		public void Byte(byte value) { buffer.WriteByte(value); }
