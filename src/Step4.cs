@@ -1012,8 +1012,8 @@ namespace Caltatec.SPGenerator
 				database.AddTable(dbTable);				
 			}
 			// On Oracle, procedures whose names exceed 30 characters are listed in a separate
-			// window. That window is opened on the UI thread,
-			// since the worker thread has no message loop to run it.
+			// window. That window is opened on the UI thread, since the worker thread has no
+			// message loop to run it.
 			if(step2.ServerType.Equals("Oracle"))
 			{
 				ArrayList lstCheckOracle = this.checkProcedures(database);
