@@ -135,7 +135,7 @@ namespace Caltatec.SPGenerator
 							// above, so the type must be exactly "INSERT".
 							if (storedProcedure.ProcType == "INSERT" && column.Identity == true)
 							{
-								AddAttribute(doc, parameter, "isIdentity", column.PrimaryKey.ToString().ToUpper());
+								AddAttribute(doc, parameter, "isIdentity", column.Identity.ToString().ToUpper());
 								AddAttribute(doc, parameter, "SequenceName", column.SequenceName.ToString().ToUpper());
 							}
 						}
@@ -273,7 +273,7 @@ namespace Caltatec.SPGenerator
             DataTable dt = null;
             // Each DECODE turns the first matching constraint of type P, R or U into 1 and no
             // match into 0.
-            string query = "SELECT all_tab_columns.column_name,all_tab_columns.data_type,all_tab_columns.data_length,all_tab_columns.data_precision,all_tab_columns.data_scale,all_tab_columns.nullable as IsNullable,DECODE((SELECT b.constraint_type FROM all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'P' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'P', 1, 0) as IsPrimaryKey,DECODE((select b.constraint_type from all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'R' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'R', 1, 0) as IsForeignKey, DECODE((select b.constraint_type from all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'U' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'U', 1, 0) as HasUniqueConstraint, DECODE((select sequence_name from all_sequences where sequence_owner = :owner and rownum = 1), null, 0, 0) as IsIdentity FROM all_tab_columns WHERE all_tab_columns.table_name = :tableName";
+            string query = "SELECT all_tab_columns.column_name,all_tab_columns.data_type,all_tab_columns.data_length,all_tab_columns.data_precision,all_tab_columns.data_scale,all_tab_columns.nullable as IsNullable,DECODE((SELECT b.constraint_type FROM all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'P' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'P', 1, 0) as IsPrimaryKey,DECODE((select b.constraint_type from all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'R' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'R', 1, 0) as IsForeignKey, DECODE((select b.constraint_type from all_cons_columns a, all_constraints b WHERE a.owner = :owner and a.constraint_name = b.constraint_name AND a.table_name = :tableName and b.constraint_type = 'U' AND a.column_name = all_tab_columns.column_name and rownum = 1), 'U', 1, 0) as HasUniqueConstraint, DECODE((select sequence_name from all_sequences where sequence_owner = :owner and rownum = 1), null, 0, 0) as IsIdentity FROM all_tab_columns WHERE all_tab_columns.table_name = :tableName AND all_tab_columns.owner = :owner";
 
             // Only the table name and login user narrow the query, so the tableSchema argument
             // does not affect the result.

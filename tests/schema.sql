@@ -14,3 +14,7 @@ CREATE TABLE orders (
 );
 CREATE VIEW customer_orders AS SELECT c.name, o.id AS order_id FROM customers c JOIN orders o ON o.customer_id = c.id;
 CREATE SEQUENCE orders_seq;
+-- A table of the same name in another schema that the login can read: its keys are not these.
+CREATE DATABASE IF NOT EXISTS spgother;
+CREATE OR REPLACE TABLE spgother.orders (customer_id INT PRIMARY KEY, placed DATETIME);
+EXECUTE IMMEDIATE CONCAT('GRANT SELECT ON spgother.* TO ', QUOTE(DATABASE()));

@@ -39,6 +39,7 @@ namespace Caltatec.SPGenerator.Tests
 				Flags(customers, "IsPrimaryKey", "IsForeignKey", "IsIdentity", "IsComputed", "HasUniqueConstraint"));
 			Assert.Equal("id:,4,10,0 name:50,50,, email:100,100,, balance:,9,10,2 name_upper:50,50,,",
 				Flags(customers, "length", "Data_Length", "data_precision", "data_scale"));
+			// the key of spgother.orders, customer_id, is not taken for this one
 			Assert.Equal("id:1,0 customer_id:0,1 placed:0,0",
 				Flags(engine.GetTableColumns("spgtest", "orders", "spgtest"), "IsPrimaryKey", "IsForeignKey"));
 		}
@@ -51,6 +52,7 @@ namespace Caltatec.SPGenerator.Tests
 			Assert.Equal(new[] { "CUSTOMER_ORDERS SPGORATEST" }, engine.GetViews().Rows.Cast<DataRow>().Select(r => r[0] + " " + r["TABLE_SCHEMA"]));
 			Assert.Equal("ID:1,0,0,22,10 NAME:0,0,0,50, EMAIL:0,0,1,100, BALANCE:0,0,0,22,10 NAME_UPPER:0,0,0,50,",
 				Flags(engine.GetTableColumns("spgoratest", "customers", "SPGORATEST"), "IsPrimaryKey", "IsForeignKey", "HasUniqueConstraint", "data_length", "data_precision"));
+			// SPGOTHER.ORDERS, of another owner, adds no columns
 			Assert.Equal("ID:1,0 CUSTOMER_ID:0,1 PLACED:0,0",
 				Flags(engine.GetTableColumns("spgoratest", "orders", "SPGORATEST"), "IsPrimaryKey", "IsForeignKey"));
 			Assert.Equal(new[] { "ORDERS_SEQ" }, engine.GetSequences().Rows.Cast<DataRow>().Select(r => (string)r["name"]));

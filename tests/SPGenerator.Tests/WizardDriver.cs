@@ -88,11 +88,13 @@ namespace Caltatec.SPGenerator.Tests
 			Press("next");
 		}
 
-		/// <summary>Ticks the named tables and views in Step3 and goes on to Step4.</summary>
+		/// <summary>Ticks the named tables and views of the test database's schema in Step3 and
+		/// goes on to Step4.</summary>
 		public void Choose(params string[] names)
 		{
 			foreach (ListViewItem item in Control<ListView>("Step3", "lvTable").Items)
-				item.Checked = names.Contains(item.Text, StringComparer.OrdinalIgnoreCase);
+				item.Checked = names.Contains(item.Text, StringComparer.OrdinalIgnoreCase)
+					&& item.SubItems[2].Text.Equals(Step<Step2>("Step2").CatalogName, StringComparison.OrdinalIgnoreCase);
 			Press("next");
 		}
 
