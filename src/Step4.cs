@@ -42,6 +42,7 @@ namespace Caltatec.SPGenerator
 		private bool bOneFile;
 		private System.Collections.Hashtable _config;
 		private Caltatec.SPGenerator.Step2 step2;
+		private string sServerType;
 		private System.Windows.Forms.ProgressBar progressBarTable;
 		private System.ComponentModel.BackgroundWorker backgroundWorker;
 		private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog;
@@ -380,6 +381,8 @@ namespace Caltatec.SPGenerator
 
 				if(step2 == null)
 					throw new ApplicationException("Step2 of the wizard wasn't really step2");
+				// Kept for the extraction's worker thread, which reads no control.
+				sServerType = step2.ServerType;
 				engine = SPGenerator.Instance.Create(step2.ServerType);
 				// Looks up the configuration entry by server type. It supplies the name patterns,
 				// the suffix and the initial prefix shown in the text box.
@@ -536,7 +539,7 @@ namespace Caltatec.SPGenerator
 				// Only SQL Server rows are read for IsComputed, and a DBNull there leaves the
 				// column's default in place. IsIdentity is read for every server type when it is
 				// not DBNull.
-				if(step2.ServerType.Equals("SQLServer") && dt.Rows[i]["IsComputed"] != System.DBNull.Value)
+				if(sServerType.Equals("SQLServer") && dt.Rows[i]["IsComputed"] != System.DBNull.Value)
 					col.ComputeColumn = (Convert.ToInt32(dt.Rows[i]["IsComputed"]) == 1);
 				if(dt.Rows[i]["IsIdentity"] != System.DBNull.Value)
 					col.Identity = (Convert.ToInt32(dt.Rows[i]["IsIdentity"]) == 1);
@@ -546,7 +549,7 @@ namespace Caltatec.SPGenerator
 					
 				// For SQL Server, character types take their length from the "length" field
 				// instead of data_length.
-				if(step2.ServerType.Equals("SQLServer"))
+				if(sServerType.Equals("SQLServer"))
 				{		
 					
 					if((col.DataType.ToLower() == "nvarchar")||(col.DataType.ToLower() == "nchar")||(col.DataType.ToLower() == "varchar")||(col.DataType.ToLower() == "char"))
@@ -829,27 +832,35 @@ namespace Caltatec.SPGenerator
 		}
 
 		/// <summary>
-		/// Hides progress and advances to Step5 whether or not the work succeeded.
+		/// Hides progress and advances to Step5, or shows the error and stays when the work failed.
 		/// </summary>
 		private void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{			
 			progressBarTable.Visible = false;
 			lblMessage.Visible = false;
+			if(e.Error != null)
+			{
+				frmException frmEx = new frmException(e.Error);
+				frmEx.ShowDialog();
+				return;
+			}
 			NextStep = "Step5";
 			Wizard.MoveNext();
 		}
 
 		/// <summary>
-		/// Runs on the worker thread. It rebuilds database.Tables from scratch, with one Table per
-		/// item in the list passed as e.Argument[0]. mDatabase is set only after every item is
-		/// processed, so the next step sees a complete set.
+		/// Runs on the worker thread, so it reads no control. It rebuilds database.Tables from
+		/// scratch, with one Table per item in the list passed as e.Argument[0], and names the
+		/// procedures with the prefix passed as e.Argument[1]. mDatabase is set only after every
+		/// item is processed, so the next step sees a complete set.
 		/// </summary>
 		private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
 
 			database.Tables.Clear();
 
-			int count = lvTable.Items.Count;			
+			int count = ((e.Argument as object[])[0] as System.Collections.Generic.List<ListViewItem>).Count;
+			string prefix = (e.Argument as object[])[1] as string;
 			int j = 0;
 			foreach(ListViewItem lvItem in ((e.Argument as object[])[0] as System.Collections.Generic.List<ListViewItem>))
 			{
@@ -878,15 +889,15 @@ namespace Caltatec.SPGenerator
 				string tableName = dbTable.TableName;
 				// Insert, update, delete and read names use the text box prefix and the configured
 				// suffix. Tables and views get different read-all patterns.
-				insertProcName = buildProcedureName(getProcedureName(configDatabase.InsertProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
-				updateProcName = buildProcedureName(getProcedureName(configDatabase.UpdateProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
-				deleteProcName = buildProcedureName(getProcedureName(configDatabase.DeleteProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
-				readProcName = buildProcedureName(getProcedureName(configDatabase.ReadProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
+				insertProcName = buildProcedureName(getProcedureName(configDatabase.InsertProc,tableName,""),prefix,configDatabase.Suffix);
+				updateProcName = buildProcedureName(getProcedureName(configDatabase.UpdateProc,tableName,""),prefix,configDatabase.Suffix);
+				deleteProcName = buildProcedureName(getProcedureName(configDatabase.DeleteProc,tableName,""),prefix,configDatabase.Suffix);
+				readProcName = buildProcedureName(getProcedureName(configDatabase.ReadProc,tableName,""),prefix,configDatabase.Suffix);
 				// view
 				if(dbTable.TableType.ToUpper() == "TABLE")
-					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ReadAllProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
+					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ReadAllProc,tableName,""),prefix,configDatabase.Suffix);
 				else
-					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ViewProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
+					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ViewProc,tableName,""),prefix,configDatabase.Suffix);
 				StoredProcedure SpCreateRecord = new StoredProcedure(insertProcName, "INSERT",lvItem.Text.ToString(), createGuid());				
 				StoredProcedure SpRetrieveRecords  = new StoredProcedure(readAllProcName,"READALL",lvItem.Text.ToString(), createGuid());			
 				StoredProcedure SpReadRecord  = new StoredProcedure(readProcName,"READ",lvItem.Text.ToString(), createGuid());
@@ -917,7 +928,7 @@ namespace Caltatec.SPGenerator
 					col.Length = dt.Rows[i]["data_length"].ToString();				
 					col.Length = dt.Rows[i]["data_length"].ToString();
 
-					if(step2.ServerType.Equals("SQLServer"))
+					if(sServerType.Equals("SQLServer"))
 					{		
 						
 						if((col.DataType.ToLower() == "nvarchar")||(col.DataType.ToLower() == "nchar")||(col.DataType.ToLower() == "varchar")||(col.DataType.ToLower() == "char"))
@@ -961,7 +972,7 @@ namespace Caltatec.SPGenerator
 						Column FKCol = (Column)foreignKeys[k];
 						string FKName = string.Empty;						
 						StoredProcedure SpRetrieveRecordsByFK =  new StoredProcedure(
-							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),txtPrefix.Text,configDatabase.Suffix),
+							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),prefix,configDatabase.Suffix),
 							"READALLFK", lvItem.Text.ToString(), createGuid());						
 						SpRetrieveRecordsByFK.AddForeignKey(FKCol);						
 						for(int i = 0; i < dt.Rows.Count; i++)
@@ -974,7 +985,7 @@ namespace Caltatec.SPGenerator
 							col.Precision = dt.Rows[i]["data_precision"].ToString();
 							col.Length = dt.Rows[i]["data_length"].ToString();				
 							col.Length = dt.Rows[i]["data_length"].ToString();
-							if(step2.ServerType.Equals("SQLServer"))
+							if(sServerType.Equals("SQLServer"))
 							{		
 					
 								if((col.DataType.ToLower() == "nvarchar")||(col.DataType.ToLower() == "nchar")||(col.DataType.ToLower() == "varchar")||(col.DataType.ToLower() == "char"))
@@ -1014,7 +1025,7 @@ namespace Caltatec.SPGenerator
 			// On Oracle, procedures whose names exceed 30 characters are listed in a separate
 			// window. That window is opened on the UI thread, since the worker thread has no
 			// message loop to run it.
-			if(step2.ServerType.Equals("Oracle"))
+			if(sServerType.Equals("Oracle"))
 			{
 				ArrayList lstCheckOracle = this.checkProcedures(database);
 				if(lstCheckOracle.Count > 0)
@@ -1029,7 +1040,7 @@ namespace Caltatec.SPGenerator
 
 		/// <summary>
 		/// Copies the list items into a separate List before starting the worker, so the worker
-		/// loops over its own collection and not the ListView's.
+		/// loops over its own collection and not the ListView's, and hands it the prefix typed.
 		/// </summary>
 		private void btnExtract_Click(object sender, System.EventArgs e)
 		{
@@ -1038,6 +1049,7 @@ namespace Caltatec.SPGenerator
 				this.SQLOutPath = txtSQLOutputPath.Text;
 				saveConfigXML();
 				lblMessage.Text = 	"Extract meta data, wait...";
+				lblMessage.Visible = true;
 				progressBarTable.Visible = true;
 
 
@@ -1046,7 +1058,7 @@ namespace Caltatec.SPGenerator
 				{
 					lvAdd.Add(lvItem);
 				}
-				backgroundWorker.RunWorkerAsync(new object[]{lvAdd});
+				backgroundWorker.RunWorkerAsync(new object[]{lvAdd, txtPrefix.Text});
 			}
 			catch(Exception ex)
 			{

@@ -126,6 +126,23 @@ namespace Caltatec.SPGenerator.Tests
 		}
 
 		[Fact]
+		public void AnErrorWhileExtractingShowsTheErrorDialogAndStaysOnStep4()
+		{
+			using (WizardDriver driver = new WizardDriver())
+			{
+				driver.Connect("SQLServer");
+				driver.Step<Step2>("Step2").Passowrd = "wrong";
+				driver.Choose("orders");
+				driver.Control<Button>("Step4", "btnExtract").PerformClick();
+				driver.Pump(() => driver.Dialogs.Count > 0 || driver.Showing("Step5"), 10000);
+
+				Assert.True(driver.Showing("Step4"));
+				Assert.StartsWith("Error: ", Assert.Single(driver.Dialogs));
+				Assert.Contains("Access denied", driver.Dialogs[0]);
+			}
+		}
+
+		[Fact]
 		public void ExtractingSavesThePrefixAndNamesEveryProcedureWithIt()
 		{
 			using (WizardDriver driver = new WizardDriver())
