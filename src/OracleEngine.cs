@@ -136,7 +136,7 @@ namespace Caltatec.SPGenerator
 							if (storedProcedure.ProcType == "INSERT" && column.Identity == true)
 							{
 								AddAttribute(doc, parameter, "isIdentity", column.Identity.ToString().ToUpper());
-								AddAttribute(doc, parameter, "SequenceName", column.SequenceName.ToString().ToUpper());
+								AddAttribute(doc, parameter, "SequenceName", column.SequenceName.ToUpper());
 							}
 						}
 					}
@@ -209,16 +209,16 @@ namespace Caltatec.SPGenerator
 		}
 
         /// <summary>
-        /// GetSEquences
+        /// Get Sequences
         /// </summary>
         /// <returns>The sequences found for this schema</returns>
-        public System.Data.DataTable GetSequences()
+        public DataTable GetSequences()
         {
-            System.Data.DataTable dt = null;
+            DataTable dt = null;
             string query = "select sequence_name as name from all_sequences where sequence_owner = :owner";
             // The owner is matched against the upper-cased user id, so only objects owned by the
             // login user are listed.
-            System.Data.DataSet objDataSet = this.getDataSet(query, new OracleParameter("owner", this.UserId.ToUpper()));
+            DataSet objDataSet = this.getDataSet(query, new OracleParameter("owner", this.UserId.ToUpper()));
             if (objDataSet.Tables[0] != null)
             {
                 dt = objDataSet.Tables[0];
@@ -268,7 +268,7 @@ namespace Caltatec.SPGenerator
         /// <param name="tableName"></param>
         /// <param name="tableSchema"></param>
         /// <returns></returns>
-        public DataTable GetTableColumns(string userId, string tableName, string tableSchema)
+        public DataTable GetTableColumns(string catalogName, string tableName, string tableSchema)
         {
             DataTable dt = null;
             // Each DECODE turns the first matching constraint of type P, R or U into 1 and no
@@ -292,7 +292,7 @@ namespace Caltatec.SPGenerator
         public void Generate(ConfigObject configObject)
         {
             // create xml file from database
-            bool breaking = false;
+            bool isAppend = false;
             XmlDocument doc = createXml(configObject);
 
             string resFile = "";
@@ -300,7 +300,7 @@ namespace Caltatec.SPGenerator
             // for example SALES_packages.sql.
             if (configObject.IsOneFile == true)
             {
-                breaking = true;
+                isAppend = true;
                 resFile = configObject.DatabaseName + "_packages.sql";
 
                 // add this file to procedure list for output
@@ -328,7 +328,7 @@ namespace Caltatec.SPGenerator
             }
 
             //transform
-            Transform(doc.OuterXml, xslFile, configObject.OutputPath + resFile, breaking);
+            Transform(doc.OuterXml, xslFile, configObject.OutputPath + resFile, isAppend);
 
         }
 

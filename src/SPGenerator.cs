@@ -46,20 +46,20 @@ namespace Caltatec.SPGenerator
         /// <returns></returns>
 		public IEngine Create(string type)
 		{
-			IEngine IEngine = null;
+			IEngine engine = null;
 			
 			switch (type)
 			{
 				case "SQLServer": 
-					IEngine = new SqlEngine();
+					engine = new SqlEngine();
 					break;
 				case "Oracle": 
-					IEngine = new OracleEngine();
+					engine = new OracleEngine();
 					break;
 				default:
 					break;
 			}
-			return IEngine;
+			return engine;
 		}
 	}
 }

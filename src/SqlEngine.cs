@@ -153,8 +153,7 @@ namespace Caltatec.SPGenerator
 			System.Collections.SortedList procedures = configObject.Table.StoredProcedures;
 			foreach(string key in procedures.Keys) 
 			{
-				StoredProcedure storedProcedure = new StoredProcedure("","","","");
-				storedProcedure = (StoredProcedure)procedures[key];
+				StoredProcedure storedProcedure = (StoredProcedure)procedures[key];
                 
 				XmlNode procNode;
 				procNode = AddNode(doc, root, "procedure");
@@ -331,7 +330,7 @@ namespace Caltatec.SPGenerator
 		public void Generate(ConfigObject configObject)
 		{
 			// create xml file from database
-            bool breaking = false;
+            bool isAppend = false;
             XmlDocument doc = createXml(configObject);
 
             string resFile = "";
@@ -339,7 +338,7 @@ namespace Caltatec.SPGenerator
             // example Sales_procedures.sql.
             if (configObject.IsOneFile == true)
             {
-                breaking = true;
+                isAppend = true;
 				resFile = configObject.DatabaseName + "_procedures.sql";
 
 				// add this file to procedure list for output
@@ -365,7 +364,7 @@ namespace Caltatec.SPGenerator
 			}
 			
 			//transform
-            Transform(doc.OuterXml, xslFile, configObject.OutputPath + resFile, breaking);
+            Transform(doc.OuterXml, xslFile, configObject.OutputPath + resFile, isAppend);
 			
 		}
 	}
