@@ -338,15 +338,13 @@ namespace Caltatec.SPGenerator
 			// The reader is closed before saving, so the same file can be overwritten.
 			xmlDoc.Load (xmlReader);
 			xmlReader.Close ();
-			foreach(XmlElement nodeType in xmlDoc.DocumentElement.SelectNodes ("/databases/database"))
+			foreach(XmlElement dbElement in xmlDoc.DocumentElement.SelectNodes ("/databases/database"))
 			{
-				if(nodeType.GetAttribute ("type") == configDatabase.DatabaseType)
+				if(dbElement.GetAttribute ("type") == configDatabase.DatabaseType)
 				{
-					foreach (XmlElement el in nodeType.ChildNodes)
+					foreach (XmlElement el in dbElement.ChildNodes)
 					{
-						string elName;
-						elName = el.Name.ToUpper (); 
-						if(elName == "PREFIX")		
+						if(el.Name.ToUpper () == "PREFIX")		
 							el.InnerText = txtPrefix.Text;
 					}
 				}
@@ -592,9 +590,9 @@ namespace Caltatec.SPGenerator
 			foreach(ListViewItem lvItem in lvTable.Items)
 			{
 				Table dbTable = new Table();
-				dbTable.TableName = lvItem.Text.ToString();
-				dbTable.TableType = lvItem.SubItems[1].Text.ToString();
-				dbTable.TableSchema = lvItem.SubItems[2].Text.ToString();
+				dbTable.TableName = lvItem.Text;
+				dbTable.TableType = lvItem.SubItems[1].Text;
+				dbTable.TableSchema = lvItem.SubItems[2].Text;
 				ArrayList primaryKeys = new ArrayList();
 				ArrayList foreignKeys = new ArrayList();
 				DataTable dt = engine.GetTableColumns(database.DatabaseName,
@@ -614,12 +612,12 @@ namespace Caltatec.SPGenerator
 					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ReadAllProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
 				else
 					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ViewProc,tableName,""),txtPrefix.Text,configDatabase.Suffix);
-				StoredProcedure SpCreateRecord = new StoredProcedure(insertProcName, "INSERT",lvItem.Text.ToString(), createGuid());				
-				StoredProcedure SpRetrieveRecords  = new StoredProcedure(readAllProcName,"READALL",lvItem.Text.ToString(), createGuid());
+				StoredProcedure SpCreateRecord = new StoredProcedure(insertProcName, "INSERT",lvItem.Text, createGuid());				
+				StoredProcedure SpRetrieveRecords  = new StoredProcedure(readAllProcName,"READALL",lvItem.Text, createGuid());
 				
-				StoredProcedure SpReadRecord  = new StoredProcedure(readProcName,"READ",lvItem.Text.ToString(), createGuid());
-				StoredProcedure SpUpdateRecord = new StoredProcedure(updateProcName,"UPDATE",lvItem.Text.ToString(), createGuid());
-				StoredProcedure SpDeleteRecord = new StoredProcedure(deleteProcName,"DELETE",lvItem.Text.ToString(), createGuid());
+				StoredProcedure SpReadRecord  = new StoredProcedure(readProcName,"READ",lvItem.Text, createGuid());
+				StoredProcedure SpUpdateRecord = new StoredProcedure(updateProcName,"UPDATE",lvItem.Text, createGuid());
+				StoredProcedure SpDeleteRecord = new StoredProcedure(deleteProcName,"DELETE",lvItem.Text, createGuid());
 
 				AddColumn(SpReadRecord, dt);
 				AddColumn(SpUpdateRecord, dt);		
@@ -640,7 +638,6 @@ namespace Caltatec.SPGenerator
 					col.Scale = dt.Rows[i]["data_scale"].ToString();
 					col.Precision = dt.Rows[i]["data_precision"].ToString();
 					col.Length = dt.Rows[i]["data_length"].ToString();				
-					col.Length = dt.Rows[i]["data_length"].ToString();
 
 					if(step2.ServerType.Equals("SQLServer"))
 					{		
@@ -677,10 +674,9 @@ namespace Caltatec.SPGenerator
 					for(int j = 0; j < foreignKeys.Count; j++)
 					{
 						Column FKCol = (Column)foreignKeys[j];
-						string FKName = string.Empty;						
 						StoredProcedure SpRetrieveRecordsByFK =  new StoredProcedure(
-							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),txtPrefix.Text,configDatabase.Suffix),
-							"READALLFK", lvItem.Text.ToString(), createGuid());						
+							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text,FKCol.Name),txtPrefix.Text,configDatabase.Suffix),
+							"READALLFK", lvItem.Text, createGuid());						
 						SpRetrieveRecordsByFK.AddForeignKey(FKCol);						
 						for(int i = 0; i < dt.Rows.Count; i++)
 						{
@@ -691,7 +687,6 @@ namespace Caltatec.SPGenerator
 							col.Scale = dt.Rows[i]["data_scale"].ToString();
 							col.Precision = dt.Rows[i]["data_precision"].ToString();
 							col.Length = dt.Rows[i]["data_length"].ToString();				
-							col.Length = dt.Rows[i]["data_length"].ToString();
 							if(step2.ServerType.Equals("SQLServer"))
 							{		
 					
@@ -721,7 +716,7 @@ namespace Caltatec.SPGenerator
 					}
 					
 				}
-				if(lvItem.SubItems[1].Text.ToString() == "TABLE")
+				if(lvItem.SubItems[1].Text == "TABLE")
 					dbTable.AddStoredProcedure(SpCreateRecord);
 				dbTable.AddStoredProcedure(SpRetrieveRecords);
 				dbTable.AddForeignKey(foreignKeys);			
@@ -761,9 +756,8 @@ namespace Caltatec.SPGenerator
 		private ArrayList checkProcedures(Database database)
 		{
 			ArrayList procArrlist = new ArrayList();
-			foreach(object objDbTime in database.Tables)
+			foreach(Table table in database.Tables)
 			{
-				Table table = (Table)objDbTime;	
 				SortedList spResults = table.StoredProcedures;
 				foreach (string key in spResults.Keys)
 				{
@@ -859,24 +853,25 @@ namespace Caltatec.SPGenerator
 
 			database.Tables.Clear();
 
-			int count = ((e.Argument as object[])[0] as System.Collections.Generic.List<ListViewItem>).Count;
-			string prefix = (e.Argument as object[])[1] as string;
+			object[] arguments = (object[])e.Argument;
+			System.Collections.Generic.List<ListViewItem> lvItems = (System.Collections.Generic.List<ListViewItem>)arguments[0];
+			int count = lvItems.Count;
+			string prefix = (string)arguments[1];
 			int j = 0;
-			foreach(ListViewItem lvItem in ((e.Argument as object[])[0] as System.Collections.Generic.List<ListViewItem>))
+			foreach(ListViewItem lvItem in lvItems)
 			{
 				j++;
 				// Percent done after item j. With 3 items it gives 33, 67 and 100. The
 				// ProgressChanged handler caps it at 100.
-				double pct = System.Math.Round(((double)j/(double)count)*(100),0);
-				int result = Int32.Parse(pct.ToString());
+				int result = (int)Math.Round((double)j / count * 100);
 				// Pauses half a second per item before reporting, so the total runtime grows with
 				// the number of tables selected.
 				Thread.Sleep(500);
 				backgroundWorker.ReportProgress(result);
 				Table dbTable = new Table();
-				dbTable.TableName = lvItem.Text.ToString();
-				dbTable.TableType = lvItem.SubItems[1].Text.ToString();
-				dbTable.TableSchema = lvItem.SubItems[2].Text.ToString();
+				dbTable.TableName = lvItem.Text;
+				dbTable.TableType = lvItem.SubItems[1].Text;
+				dbTable.TableSchema = lvItem.SubItems[2].Text;
 				DataTable dt = engine.GetTableColumns(database.DatabaseName,
 					dbTable.TableName, dbTable.TableSchema);
 				ArrayList primaryKeys = new ArrayList();
@@ -898,11 +893,11 @@ namespace Caltatec.SPGenerator
 					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ReadAllProc,tableName,""),prefix,configDatabase.Suffix);
 				else
 					readAllProcName = buildProcedureName(getProcedureName(configDatabase.ViewProc,tableName,""),prefix,configDatabase.Suffix);
-				StoredProcedure SpCreateRecord = new StoredProcedure(insertProcName, "INSERT",lvItem.Text.ToString(), createGuid());				
-				StoredProcedure SpRetrieveRecords  = new StoredProcedure(readAllProcName,"READALL",lvItem.Text.ToString(), createGuid());			
-				StoredProcedure SpReadRecord  = new StoredProcedure(readProcName,"READ",lvItem.Text.ToString(), createGuid());
-				StoredProcedure SpUpdateRecord = new StoredProcedure(updateProcName,"UPDATE",lvItem.Text.ToString(), createGuid());
-				StoredProcedure SpDeleteRecord = new StoredProcedure(deleteProcName,"DELETE",lvItem.Text.ToString(), createGuid());
+				StoredProcedure SpCreateRecord = new StoredProcedure(insertProcName, "INSERT",lvItem.Text, createGuid());				
+				StoredProcedure SpRetrieveRecords  = new StoredProcedure(readAllProcName,"READALL",lvItem.Text, createGuid());			
+				StoredProcedure SpReadRecord  = new StoredProcedure(readProcName,"READ",lvItem.Text, createGuid());
+				StoredProcedure SpUpdateRecord = new StoredProcedure(updateProcName,"UPDATE",lvItem.Text, createGuid());
+				StoredProcedure SpDeleteRecord = new StoredProcedure(deleteProcName,"DELETE",lvItem.Text, createGuid());
 
 				// Only the four procedures built here get the full column list. Computed columns
 				// are left out of INSERT and UPDATE by AddColumn.
@@ -926,7 +921,6 @@ namespace Caltatec.SPGenerator
 					col.Scale = dt.Rows[i]["data_scale"].ToString();
 					col.Precision = dt.Rows[i]["data_precision"].ToString();
 					col.Length = dt.Rows[i]["data_length"].ToString();				
-					col.Length = dt.Rows[i]["data_length"].ToString();
 
 					if(sServerType.Equals("SQLServer"))
 					{		
@@ -970,10 +964,9 @@ namespace Caltatec.SPGenerator
 					for(int k = 0; k < foreignKeys.Count; k++)
 					{
 						Column FKCol = (Column)foreignKeys[k];
-						string FKName = string.Empty;						
 						StoredProcedure SpRetrieveRecordsByFK =  new StoredProcedure(
-							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text.ToString(),FKCol.Name),prefix,configDatabase.Suffix),
-							"READALLFK", lvItem.Text.ToString(), createGuid());						
+							buildProcedureName(getProcedureName(configDatabase.ReadByFKProc,lvItem.Text,FKCol.Name),prefix,configDatabase.Suffix),
+							"READALLFK", lvItem.Text, createGuid());						
 						SpRetrieveRecordsByFK.AddForeignKey(FKCol);						
 						for(int i = 0; i < dt.Rows.Count; i++)
 						{
@@ -984,7 +977,6 @@ namespace Caltatec.SPGenerator
 							col.Scale = dt.Rows[i]["data_scale"].ToString();
 							col.Precision = dt.Rows[i]["data_precision"].ToString();
 							col.Length = dt.Rows[i]["data_length"].ToString();				
-							col.Length = dt.Rows[i]["data_length"].ToString();
 							if(sServerType.Equals("SQLServer"))
 							{		
 					
@@ -1016,7 +1008,7 @@ namespace Caltatec.SPGenerator
 				}
 				// INSERT is produced only for items whose type is exactly "TABLE". Read-all is
 				// produced for every item.
-				if(lvItem.SubItems[1].Text.ToString() == "TABLE")
+				if(lvItem.SubItems[1].Text == "TABLE")
 					dbTable.AddStoredProcedure(SpCreateRecord);
 				dbTable.AddStoredProcedure(SpRetrieveRecords);
 				dbTable.AddForeignKey(foreignKeys);			
@@ -1030,8 +1022,8 @@ namespace Caltatec.SPGenerator
 				ArrayList lstCheckOracle = this.checkProcedures(database);
 				if(lstCheckOracle.Count > 0)
 				{
-					frmCheckOracle frmCheckOracle = new frmCheckOracle(lstCheckOracle);
-					this.BeginInvoke(new MethodInvoker(frmCheckOracle.Show));
+					frmCheckOracle frmCheck = new frmCheckOracle(lstCheckOracle);
+					this.BeginInvoke(new MethodInvoker(frmCheck.Show));
 				}
 			}
 			
@@ -1053,12 +1045,12 @@ namespace Caltatec.SPGenerator
 				progressBarTable.Visible = true;
 
 
-				System.Collections.Generic.List<ListViewItem> lvAdd = new System.Collections.Generic.List<ListViewItem>();
+				System.Collections.Generic.List<ListViewItem> lvItems = new System.Collections.Generic.List<ListViewItem>();
 				foreach(ListViewItem lvItem in lvTable.Items)
 				{
-					lvAdd.Add(lvItem);
+					lvItems.Add(lvItem);
 				}
-				backgroundWorker.RunWorkerAsync(new object[]{lvAdd, txtPrefix.Text});
+				backgroundWorker.RunWorkerAsync(new object[]{lvItems, txtPrefix.Text});
 			}
 			catch(Exception ex)
 			{
