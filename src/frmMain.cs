@@ -54,14 +54,11 @@ namespace Caltatec.SPGenerator {
 			// -- Wizard Setup
 			wizardTop.Size = new Size(544, 64);
             
-			cancel.Anchor = (((AnchorStyles.Top 
-				| AnchorStyles.Left)));
+			cancel.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 			cancel.Location = new Point(19, 8);
-			back.Anchor = (((AnchorStyles.Top 
-				| AnchorStyles.Left)));
+			back.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 			back.Location = new Point(388, 9);
-			next.Anchor = (((AnchorStyles.Top 
-				| AnchorStyles.Left)));
+			next.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 			next.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			next.Location = new Point(466, 9);
 
