@@ -210,7 +210,7 @@ namespace Caltatec.SPGenerator
 			get { return txtLogin.Text; }
 		}
 
-		public string Passowrd
+		public string Password
 		{
 			get { return txtPassword.Text; }
 			set { txtPassword.Text = value; }

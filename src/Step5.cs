@@ -171,7 +171,7 @@ namespace Caltatec.SPGenerator
 				engine.ServerName = step2.ServerName;
 				engine.CatalogName = step2.CatalogName;
 				engine.UserId = step2.UserID;
-				engine.Password = step2.Passowrd;
+				engine.Password = step2.Password;
 				engine.Port = step2.Port;
 				cboSequence.Items.Add("");
 				foreach (DataRow row in engine.GetSequences().Rows)

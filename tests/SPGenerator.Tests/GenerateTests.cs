@@ -131,7 +131,7 @@ namespace Caltatec.SPGenerator.Tests
 			using (WizardDriver driver = new WizardDriver())
 			{
 				driver.Connect("SQLServer");
-				driver.Step<Step2>("Step2").Passowrd = "wrong";
+				driver.Step<Step2>("Step2").Password = "wrong";
 				driver.Choose("orders");
 				driver.Control<Button>("Step4", "btnExtract").PerformClick();
 				driver.Pump(() => driver.Dialogs.Count > 0 || driver.Showing("Step5"), 10000);

@@ -84,7 +84,7 @@ namespace Caltatec.SPGenerator.Tests
 				Press("next");
 			Step<Step2>("Step2").ServerType = serverType;
 			if (password != null)
-				Step<Step2>("Step2").Passowrd = password;
+				Step<Step2>("Step2").Password = password;
 			Press("next");
 		}
 
