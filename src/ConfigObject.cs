@@ -19,6 +19,6 @@ namespace Caltatec.SPGenerator
 		/// Collects the names of the files written; in one-file mode it holds only the single
 		/// shared file name.
 		/// </summary>
-		public List<string> Procesures = new List<string>();
+		public List<string> Procedures = new List<string>();
 	}
 }

@@ -304,9 +304,9 @@ namespace Caltatec.SPGenerator
                 resFile = configObject.DatabaseName + "_packages.sql";
 
                 // add this file to procedure list for output
-                if (configObject.Procesures.Count < 1)
+                if (configObject.Procedures.Count < 1)
                 {
-                    configObject.Procesures.Add(resFile);
+                    configObject.Procedures.Add(resFile);
                 }
             }
             else
@@ -314,7 +314,7 @@ namespace Caltatec.SPGenerator
                 // In one-file-per-table mode the file name is schema, table and suffix, for
                 // example HR_EMPLOYEES_packages.sql.
                 resFile = configObject.Table.TableSchema + "_" + configObject.Table.TableName + "_packages.sql";
-                configObject.Procesures.Add(resFile);
+                configObject.Procedures.Add(resFile);
             }
 
             // PathName is joined without a separator, so it needs a trailing backslash for the

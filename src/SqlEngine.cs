@@ -342,9 +342,9 @@ namespace Caltatec.SPGenerator
 				resFile = configObject.DatabaseName + "_procedures.sql";
 
 				// add this file to procedure list for output
-				if (configObject.Procesures.Count < 1)
+				if (configObject.Procedures.Count < 1)
 				{
-					configObject.Procesures.Add(resFile);
+					configObject.Procedures.Add(resFile);
 				}
             }
             else
@@ -352,7 +352,7 @@ namespace Caltatec.SPGenerator
 				// Per-table file names combine schema and table, for example
 				// dbo_Orders_procedures.sql.
 				resFile = configObject.Table.TableSchema + "_" + configObject.Table.TableName + "_procedures.sql";
-				configObject.Procesures.Add(resFile);
+				configObject.Procedures.Add(resFile);
             }
 
             string xslFile = configObject.PathName + @"Template\SQLServer\MSSQLMain.xsl";

@@ -96,7 +96,7 @@ namespace Caltatec.SPGenerator
 					engine.Generate(configObject);
 				}
 				lstFiles.Items.Clear();
-				lstFiles.Items.AddRange(configObject.Procesures.ToArray());
+				lstFiles.Items.AddRange(configObject.Procedures.ToArray());
 				NextStep = "Step7";
 			}
 			catch (Exception ex)
